@@ -274,6 +274,13 @@ namespace TinyRoguesJapanesePatch
                 "部屋 $1", 
                 System.Text.RegularExpressions.RegexOptions.IgnoreCase
             );
+            // Up to level 10
+            current = System.Text.RegularExpressions.Regex.Replace(
+                current,
+                @"\bUp to level\s+(\d+)\b",
+                "最大レベル$1まで",
+                System.Text.RegularExpressions.RegexOptions.IgnoreCase
+            );
             // Level 8
             current = System.Text.RegularExpressions.Regex.Replace(
                 current,
@@ -286,13 +293,6 @@ namespace TinyRoguesJapanesePatch
                 current,
                 @"\bCinder\s+(\d+)\b",
                 "シンダー $1",
-                System.Text.RegularExpressions.RegexOptions.IgnoreCase
-            );
-            // Up to level 10
-            current = System.Text.RegularExpressions.Regex.Replace(
-                current,
-                @"\bUp to level\s+(\d+)\b",
-                "最大レベル$1まで",
                 System.Text.RegularExpressions.RegexOptions.IgnoreCase
             );
 

@@ -68,6 +68,7 @@ namespace TinyRoguesJapanesePatch.Tests
             {
                 Assert.Equal("フロア 11, 部屋 603", TranslateText("Floor 11, Room 603"));
                 Assert.Equal("レベル 8", TranslateText("Level 8"));
+                Assert.Equal("最大レベル10まで", TranslateText("Up to level 10"));
                 Assert.Equal("シンダー 33", TranslateText("cinder 33"));
                 Assert.Equal("(現在 12 / 最大 24%)", TranslateText("(12 currently, up to 24%)"));
                 Assert.Equal("(現在合計 38)", TranslateText("(38 total currently)"));
