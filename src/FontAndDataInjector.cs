@@ -70,6 +70,7 @@ namespace TinyRoguesJapanesePatch
         /// </summary>
         private void TryCreateFallbackFont()
         {
+            Font rawFont = null;
             try
             {
                 // Wait until TMP SDKs and fonts are fully loaded by the engine
@@ -102,7 +103,7 @@ namespace TinyRoguesJapanesePatch
                     return;
                 }
 
-                Font rawFont = new Font();
+                rawFont = new Font();
                 Font.Internal_CreateFontFromPath(rawFont, fontPath);
                 // DontDestroyOnLoad plus HideAndDontSave keep the raw font alive across scene
                 // loads and asset unloads.
@@ -124,8 +125,12 @@ namespace TinyRoguesJapanesePatch
                 );
 
                 // A null result leaves JaFallbackFont unset, so creation is tried again on the
-                // next frame.
-                if (fallbackFont == null) return;
+                // next frame; the raw font is destroyed so that no try leaves one behind.
+                if (fallbackFont == null)
+                {
+                    UnityEngine.Object.Destroy(rawFont);
+                    return;
+                }
 
                 fallbackFont.name = "TinyRogues_JA_Fallback";
                 UnityEngine.Object.DontDestroyOnLoad(fallbackFont);
@@ -155,6 +160,11 @@ namespace TinyRoguesJapanesePatch
             }
             catch (Exception ex)
             {
+                // A raw font that no stored fallback uses is destroyed as well.
+                if (rawFont != null && TinyRoguesJapanesePlugin.JaFallbackFont == null)
+                {
+                    UnityEngine.Object.Destroy(rawFont);
+                }
                 TinyRoguesJapanesePlugin.LoggerInstance.LogError($"Error creating fallback font: {ex}");
             }
         }

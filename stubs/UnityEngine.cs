@@ -35,6 +35,14 @@ namespace UnityEngine
         public static void DontDestroyOnLoad(Object target)
         {
         }
+
+        /// <summary>
+        /// The object is no longer live, so Resources no longer finds it.
+        /// </summary>
+        public static void Destroy(Object obj)
+        {
+            Live.Remove(obj);
+        }
     }
 
     public class ScriptableObject : Object
