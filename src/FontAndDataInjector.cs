@@ -125,12 +125,8 @@ namespace TinyRoguesJapanesePatch
                 );
 
                 // A null result leaves JaFallbackFont unset, so creation is tried again on the
-                // next frame; the raw font is destroyed so that no try leaves one behind.
-                if (fallbackFont == null)
-                {
-                    UnityEngine.Object.Destroy(rawFont);
-                    return;
-                }
+                // next frame.
+                if (fallbackFont == null) return;
 
                 fallbackFont.name = "TinyRogues_JA_Fallback";
                 UnityEngine.Object.DontDestroyOnLoad(fallbackFont);
@@ -160,12 +156,16 @@ namespace TinyRoguesJapanesePatch
             }
             catch (Exception ex)
             {
-                // A raw font that no stored fallback uses is destroyed as well.
+                TinyRoguesJapanesePlugin.LoggerInstance.LogError($"Error creating fallback font: {ex}");
+            }
+            finally
+            {
+                // A raw font that no stored fallback uses, after a null result or an exception, is
+                // destroyed, so that no try leaves one behind.
                 if (rawFont != null && TinyRoguesJapanesePlugin.JaFallbackFont == null)
                 {
                     UnityEngine.Object.Destroy(rawFont);
                 }
-                TinyRoguesJapanesePlugin.LoggerInstance.LogError($"Error creating fallback font: {ex}");
             }
         }
 
