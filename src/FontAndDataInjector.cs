@@ -1,13 +1,9 @@
 using System;
 using System.IO;
-using BepInEx.Unity.IL2CPP.Utils;
 using Il2CppInterop.Runtime.InteropTypes.Arrays;
 using TMPro;
 using UnityEngine;
 using UnityEngine.TextCore;
-using Il2CppSystem.Collections.Generic;
-using UI.Text;
-using Math = System.Math;
 
 namespace TinyRoguesJapanesePatch
 {

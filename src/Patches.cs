@@ -1,7 +1,4 @@
-using BepInEx;
-using BepInEx.Unity.IL2CPP;
 using HarmonyLib;
-using UnityEngine;
 using TMPro;
 using UI.Text;
 using Stats;

@@ -71,13 +71,3 @@ namespace BepInEx.Unity.IL2CPP
         }
     }
 }
-
-namespace BepInEx.Unity.IL2CPP.Utils
-{
-    /// <summary>
-    /// Holds the namespace that the injector imports; nothing in it is used.
-    /// </summary>
-    internal static class NamespaceHolder
-    {
-    }
-}

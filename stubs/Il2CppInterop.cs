@@ -1,37 +1,7 @@
-// Stand-in for Il2CppInterop and the IL2CPP copy of the system collections: the namespaces the
-// plug-in imports, the array that Resources returns, and the List and Dictionary it uses.
+// Stand-in for Il2CppInterop and the IL2CPP copy of the system collections: the array that
+// Resources returns, and the List and Dictionary the plug-in uses.
 using System.Collections;
 using System.Collections.Generic;
-
-namespace Il2CppInterop.Runtime
-{
-    /// <summary>
-    /// Holds the namespace that the plug-in imports; nothing in it is used.
-    /// </summary>
-    internal static class NamespaceHolder
-    {
-    }
-}
-
-namespace Il2CppInterop.Runtime.Injection
-{
-    /// <summary>
-    /// Holds the namespace that the plug-in imports; nothing in it is used.
-    /// </summary>
-    internal static class NamespaceHolder
-    {
-    }
-}
-
-namespace Il2CppInterop.Runtime.InteropTypes
-{
-    /// <summary>
-    /// Holds the namespace that the plug-in imports; nothing in it is used.
-    /// </summary>
-    internal static class NamespaceHolder
-    {
-    }
-}
 
 namespace Il2CppInterop.Runtime.InteropTypes.Arrays
 {
