@@ -18,8 +18,8 @@ namespace TinyRoguesJapanesePatch
         /// Two views of the same entries: ExactDict matches case exactly, LowerDict ignores case
         /// and keeps the first row seen for keys that differ only in case.
         /// </summary>
-        public static System.Collections.Generic.Dictionary<string, string> ExactDict = new System.Collections.Generic.Dictionary<string, string>(StringComparer.Ordinal);
-        public static System.Collections.Generic.Dictionary<string, string> LowerDict = new System.Collections.Generic.Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+        public static Dictionary<string, string> ExactDict = new Dictionary<string, string>(StringComparer.Ordinal);
+        public static Dictionary<string, string> LowerDict = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
         public static List<KeyValuePair<string, string>> PhraseList = new List<KeyValuePair<string, string>>();
         public static ManualLogSource LoggerInstance;
         public static TMP_FontAsset JaFallbackFont = null;
@@ -169,12 +169,11 @@ namespace TinyRoguesJapanesePatch
             }
 
             // 3. Strip ##highlight markers and try again
-            string noHashes;
             // The markers are removed only for the lookup; a hit returns the plain translation
             // without them.
             if (input.Contains("//") || input.Contains("##"))
             {
-                noHashes = input.Replace("//", "").Replace("##", "");
+                string noHashes = input.Replace("//", "").Replace("##", "");
                 if (ExactDict.TryGetValue(noHashes, out translated))
                 {
                     return translated;
