@@ -261,7 +261,7 @@ namespace TinyRoguesJapanesePatch
                 TinyRoguesJapanesePlugin.LoggerInstance.LogInfo("[TinyRoguesJapanesePatch] Loading and translating all ScriptableObjects in memory...");
 
                 // Load all Unity ScriptableObjects in the game
-                Resources.LoadAll<UnityEngine.ScriptableObject>("");
+                Resources.LoadAll<ScriptableObject>("");
 
                 // count is only increased up to the StatusEffect loop. The status-effect subclass
                 // and effect-system loops that follow do not add to it.
@@ -516,7 +516,7 @@ namespace TinyRoguesJapanesePatch
                         // Translated keys are gathered in a separate list first, because adding to
                         // KeyTags.Dictionary while its enumerator is running would invalidate the
                         // enumerator.
-                        var keysToAdd = new System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<string, UnityEngine.Color>>();
+                        var keysToAdd = new System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<string, Color>>();
                         var it = UI.Text.KeyTags.Dictionary.GetEnumerator();
                         while (it.MoveNext())
                         {
@@ -527,7 +527,7 @@ namespace TinyRoguesJapanesePatch
                             // same way.
                             if (!string.IsNullOrEmpty(translatedKey) && translatedKey != kvp.Key)
                             {
-                                keysToAdd.Add(new System.Collections.Generic.KeyValuePair<string, UnityEngine.Color>(translatedKey, kvp.Value));
+                                keysToAdd.Add(new System.Collections.Generic.KeyValuePair<string, Color>(translatedKey, kvp.Value));
                             }
                         }
                         foreach (var kvp in keysToAdd)
